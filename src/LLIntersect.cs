@@ -442,19 +442,6 @@ namespace ZenviNo
                 double c5 = (x4 - x3) * (x4 - x3) + (y4 - y3) * (y4 - y3);
                 double c6 = -((x1 - x3) * (x4 - x3) + (y1 - y3) * (y4 - y3));
 
-                // Both tests are the same check: the 2x2 system's determinant c1*c5 - c2*c4 is
-                // zero, so the segments are parallel or one has zero length. Then only the first
-                // line's start point is measured, to the second line's two endpoints, which can
-                // exceed the true gap, e.g. for collinear segments that overlap.
-                if (c1 * c5 - c2 * c4 == 0 && c2 * c4 - c1 * c5 == 0)
-                {
-                    var shortest1 = (tmp1 - tmp3).GetDistance;
-                    var shortest2 = (tmp1 - tmp4).GetDistance;
-
-                    result = shortest1 < shortest2 ? shortest1 : shortest2;
-
-                    return result;
-                }
                 // ta and tb are the parameters, 0..1 along each segment, of the closest points of
                 // the two infinite lines. They come from setting the derivative of the squared
                 // distance to zero in both parameters.
@@ -464,8 +451,10 @@ namespace ZenviNo
 
                 // If both parameters fall inside their segments, the closest points lie on the
                 // segments themselves. For crossing segments the result is then 0, because both
-                // points are the crossing point.
-                if (0 <= ta && ta <= 1 && 0 <= tb && tb <= 1)
+                // points are the crossing point. When the 2x2 system's determinant c1*c5 - c2*c4
+                // is zero (parallel segments) ta and tb are undefined, and the closest points lie
+                // at an end, so the endpoint branch below measures them.
+                if (c1 * c5 - c2 * c4 != 0 && 0 <= ta && ta <= 1 && 0 <= tb && tb <= 1)
                 {
 
                     double XAB = x1 + ta * (x2 - x1);

@@ -120,4 +120,15 @@ public class LLIntersectTests
         Assert.Equal(before, names.Select(n => Output(n)));
         Assert.Equal((double)before[4], Cthread.FindJobByName("流程0").ResultsDic["线线构建1"][0].Q_Angle, 5);
     }
+
+    [Fact]
+    public void DistanceLineToLine_MeasuresTheSegments()
+    {
+        Func<double, double, double, double, QLine> line = (x1, y1, x2, y2) => new QLine { 起点 = new XY(x1, y1), 终点 = new XY(x2, y2) };
+        Assert.Equal(Math.Sqrt(125), LLIntersect.DistanceLineToLine(line(0, 0, 10, 0), line(20, 5, 30, 5)), 9);
+        Assert.Equal(0, LLIntersect.DistanceLineToLine(line(0, 0, 10, 0), line(5, 0, 15, 0)), 9);
+        Assert.Equal(0, LLIntersect.DistanceLineToLine(line(0, 0, 10, 10), line(0, 10, 10, 0)), 9);
+        Assert.Equal(3, LLIntersect.DistanceLineToLine(line(0, 0, 10, 0), line(5, 3, 5, 8)), 9);
+        Assert.Equal(5, LLIntersect.DistancePointToSegment(new XY(13, 4), new XY(0, 0), new XY(10, 0)), 9);
+    }
 }
