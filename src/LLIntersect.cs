@@ -302,8 +302,7 @@ namespace ZenviNo
                     HXLDCont cross = new HXLDCont();
                     List<HXLD> xldcross = new List<HXLD>();
                     // A cross of size 50 at angle 0 is drawn at (R, C). If the lines are parallel
-                    // R and C may be empty, and the double casts below would then throw into the
-                    // catch.
+                    // R and C are empty, and so is the cross.
                     cross.GenCrossContourXld(R, C, 50, 0.0);
                     HXLD xldcross1 = new HXLD(cross);
                     xldcross.Add(xldcross1);
@@ -324,6 +323,8 @@ namespace ZenviNo
                     #endregion
 
                     #region 界面显示
+                    // Parallel lines have no crossing: the point is then NaN and they are flagged parallel.
+                    if (R.Length == 0) { R = double.NaN; C = double.NaN; isOverlapping = 1; }
                     XY tempResultp = new XY();
                     tempResultp.X = (double)R;
                     tempResultp.Y = (double)C;
@@ -332,8 +333,8 @@ namespace ZenviNo
                     // The factor is 180/π, converting the radian angle from AngleLl into degrees.
                     // The same factor is used for the outputs and Q_Angle.
                     UI_LLintersect.Instance.ResulenumA.Value = Math.Round((double)(angleLL * 57.29577951308232), 5).ToString();
-                    // isOverlapping is nonzero when HALCON finds the two lines collinear. It is
-                    // shown here and also published as the "平行" flag.
+                    // isOverlapping is nonzero when HALCON finds the two lines collinear, or set
+                    // above for parallel lines. It is shown here and also published as the "平行" flag.
                     if ((int)isOverlapping == 0)
                         UI_LLintersect.Instance.IsOverlapping.Value = "False";
                     else

@@ -19,6 +19,8 @@ namespace HalconDotNet
             D = values;
         }
 
+        public int Length => D.Length;
+
         public static implicit operator HTuple(double value) => new HTuple(value);
 
         // 取第一个值；空元组抛出异常

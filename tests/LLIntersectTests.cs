@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using Xunit;
 using ZenviNo;
@@ -72,6 +71,16 @@ public class LLIntersectTests
     }
 
     [Fact]
+    public void ParallelLines_PublishFlagAndDistance()
+    {
+        LLIntersect tool = Build("0,50,100,150");
+        Assert.True(tool.ExeModule());
+        Assert.Equal(true, Output("平行", DataType.Bool));
+        Assert.Equal(35.355, Output("线线距离"));
+        Assert.Equal(new[] { "NaN", "True" }, new[] { UI_LLintersect.Instance.ResulenumX.Value, UI_LLintersect.Instance.IsOverlapping.Value });
+    }
+
+    [Fact]
     public void ErrorPaths_StopAsTheModuleSays()
     {
         LLIntersect tool = Build();
@@ -88,13 +97,6 @@ public class LLIntersectTests
         tool.Linkstring1 = "输入1.无";
         Assert.False(tool.ExeModule());
         Assert.Contains("无图像输入", UI_Out.M_instance.Text);
-
-        string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log", "Error.log");
-        File.Delete(log);
-        tool = Build("0,50,100,150");
-        Assert.False(tool.ExeModule());
-        Assert.Equal(false, Output("模块运行状态", DataType.Bool));
-        Assert.Contains("LLIntersect.ExeModule", File.ReadAllText(log));
 
         tool = Build();
         UI_Tool.M_instance.jobTools.Nodes[1].Checked = false;
