@@ -102,17 +102,11 @@ namespace ZenviNo
                 
                 if (this.Linkstring1 != null)
                 {
-                    string Joename1 = string.Empty;
                     // This check runs only for a non-null link, so an empty link aborts the whole
                     // read while a null link just skips that input.
                     if (string.IsNullOrEmpty(Linkstring1))
                     { 
                         return false;
-                    }
-                    var UnitParam1 = Linkstring1.Split('.');
-                    if (UnitParam1.Length == 2)
-                    {
-                        Joename1 = UnitParam1[0];
                     }
                     DataType controlDataType = UI_LLintersect.Instance.linkControls1.DataType;
                     sender1 = unitCell.GeOutPutParamByName(Linkstring1, controlDataType);
@@ -123,15 +117,9 @@ namespace ZenviNo
 
                 if (this.Linkstring2 != null)
                 {
-                    string Joename2 = string.Empty;
                     if (string.IsNullOrEmpty(Linkstring2))
                     { 
                         return false;
-                    }
-                    var UnitParam2 = Linkstring2.Split('.');
-                    if (UnitParam2.Length == 2)
-                    {
-                        Joename2 = UnitParam2[0];
                     }
                     this.Line1 = new HXLDCont();
                     DataType controlDataType = UI_LLintersect.Instance.linkControls2.DataType;
@@ -156,15 +144,9 @@ namespace ZenviNo
 
                 if (this.Linkstring3 != null)
                 {
-                    string Joename3 = string.Empty;
                     if (string.IsNullOrEmpty(Linkstring3))
                     { 
                         return false;
-                    }
-                    var UnitParam3 = Linkstring3.Split('.');
-                    if (UnitParam3.Length == 2)
-                    {
-                        Joename3 = UnitParam3[0];
                     }
                     DataType controlDataType = UI_LLintersect.Instance.linkControls3.DataType;
                     this.Line2 = new HXLDCont();
@@ -325,9 +307,6 @@ namespace ZenviNo
                     #region 界面显示
                     // Parallel lines have no crossing: the point is then NaN and they are flagged parallel.
                     if (R.Length == 0) { R = double.NaN; C = double.NaN; isOverlapping = 1; }
-                    XY tempResultp = new XY();
-                    tempResultp.X = (double)R;
-                    tempResultp.Y = (double)C;
                     UI_LLintersect.Instance.ResulenumX.Value = Math.Round((double)R, 5).ToString();
                       UI_LLintersect.Instance.ResulenumY.Value = Math.Round((double)C, 5).ToString();
                     // The factor is 180/π, converting the radian angle from AngleLl into degrees.
