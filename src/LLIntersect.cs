@@ -230,8 +230,7 @@ namespace ZenviNo
                 if (ModuleParam.IsUse)
                 {
 
-                    bool boolGetimage = Getimage();
-                    if (!boolGetimage)
+                    if (!Getimage())
                     {
                         UI_Out.M_instance.Output("获取参数失败", Color.Red);
                         return false;
@@ -286,8 +285,7 @@ namespace ZenviNo
                     // A cross of size 50 at angle 0 is drawn at (R, C). If the lines are parallel
                     // R and C are empty, and so is the cross.
                     cross.GenCrossContourXld(R, C, 50, 0.0);
-                    HXLD xldcross1 = new HXLD(cross);
-                    xldcross.Add(xldcross1);
+                    xldcross.Add(new HXLD(cross));
 
                     // Drawing goes to the settings window when the tool is run from its own form,
                     // and to the main image window only when a solution run is in progress and
@@ -510,8 +508,7 @@ namespace ZenviNo
                 double y = pStart.Y + r * vy;
                 vx2 = x - p.X;
                 vy2 = y - p.Y;
-                var result = Math.Sqrt(vx2 * vx2 + vy2 * vy2);
-                return result;
+                return Math.Sqrt(vx2 * vx2 + vy2 * vy2);
             }
             catch (Exception ex)
             {
