@@ -24,7 +24,7 @@ namespace ZenviNo
         internal QLine inputLine1;
         internal QLine inputLine2;
         /// <summary>
-        /// 赋值上游的ThreadJoe类
+        /// 赋值上游的Cthread类
         /// </summary>
         [NonSerialized]
         private Cthread unitCell = null;
